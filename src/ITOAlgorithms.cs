@@ -711,7 +711,7 @@ namespace TrajectoryAlgorithms
                 Vector2 start = RotateAndTranslate(360 - rotateAngle, rotatePivot, processRecord.line[k].Start);
                 Vector2 end = RotateAndTranslate(360 - rotateAngle, rotatePivot, processRecord.line[k].End);
                 if (k == 0)
-                    lines.Add(new Line(start, end, true, processRecord.line[k].isEnd));
+                    lines.Add(new Line(start, end, true, processRecord.line[k].isEnd || k == processRecord.line.Count - 1));
                 else if (k == processRecord.line.Count - 1)
                     lines.Add(new Line(start, end, processRecord.line[k].isStart, true));
                 else

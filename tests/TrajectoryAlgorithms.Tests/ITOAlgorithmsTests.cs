@@ -121,7 +121,8 @@ namespace TrajectoryAlgorithms.Tests
         }
 
         // A band without ICs is one gap from ITO_UP to ITO_DOWN: one pass in the middle, two
-        // passes, three thirds, or ITO_UP and equal steps below glueWidth.
+        // passes, three thirds, or ITO_UP and equal steps below glueWidth. The last pass always
+        // stops dispensing, also when it is the only one.
         [Theory]
         [InlineData(1.0, new[] { 0.5 })]
         [InlineData(2.0, new[] { 0.5, 1.5 })]
@@ -129,7 +130,9 @@ namespace TrajectoryAlgorithms.Tests
         [InlineData(3.0, new[] { 0.5, 1.167, 1.833, 2.5 })]
         public void BandGaps_BecomePassOffsets(double band, double[] rows)
         {
-            AssertRows(Plan(band, 0, 0, 0), rows);
+            var path = Plan(band, 0, 0, 0);
+            AssertRows(path, rows);
+            Assert.True(path.Last().isEnd);
         }
 
         [Fact]
