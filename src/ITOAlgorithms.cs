@@ -636,9 +636,9 @@ namespace TrajectoryAlgorithms
             // Also called with angle 0, in which case the loop leaves everything unchanged.
             ProductRotate(ref product, ref ICs, rotateAngle, rotatePivot,ref ITO_UP,ref ITO_DOWN,ref ITO_UP,ref ITO_DOWN,ref marginOfIC);
 
-            List<bool> isIcFirst = new List<bool>();
-            // isUpIcCover holds per-row offsets, and isIcFirst gets the matching through-IC flags.
-            List<double> isUpIcCover = ITO_planning(ICs, ic_pro_dis, product, glueWidth, glueBias,ITO_UP,ITO_DOWN, marginOfIC,ref isIcFirst, Position.top);
+            List<bool> isTop_GlueThroughIC = new List<bool>();
+            // ITO_UP_Width holds per-row offsets, and isTop_GlueThroughIC gets the matching through-IC flags.
+            List<double> ITO_UP_Width = ITO_planning(ICs, ic_pro_dis, product, glueWidth, glueBias,ITO_UP,ITO_DOWN, marginOfIC,ref isTop_GlueThroughIC, Position.top);
             Vector2 current;
             Vector2 lineto = product.TopLeftPoint + new Vector2(ITO_LEFT_TARGET, 0);
             bool[] isIcCover = new bool[ic_pro_dis.Length];
@@ -646,17 +646,17 @@ namespace TrajectoryAlgorithms
             // One row per planned offset, alternating left-to-right and right-to-left. Each row
             // starts straight inward from where the previous ended, so the rows zigzag between
             // ITO_LEFT_TARGET and ITO_RIGHT_TARGET from the side edges.
-            for (int i = 0; i < isUpIcCover.Count; i++)
+            for (int i = 0; i < ITO_UP_Width.Count; i++)
             {
                 if (i % 2 == 0)
                 {
                     bool isReady = false;
-                    current = lineto + new Vector2(0, isUpIcCover[i]);
+                    current = lineto + new Vector2(0, ITO_UP_Width[i]);
                     ICs = IC_sort(ICs, ic_pro_dis, Direction.Clockwise,ref isIcCover);
                     for (int j = 0; j < ICs.Count; j++)
                     {
 
-                        if (ICs[j].Belong == Position.top && isIcFirst[i] && !isIcCover[j] )
+                        if (ICs[j].Belong == Position.top && isTop_GlueThroughIC[i] && !isIcCover[j] )
                         {
                             if (Math.Abs(current.Y - ICs[j].topLeftPoint.Y - ICs[j].length / 2) < ICs[j].length / 2)//若IC在当前涂布线上
                             {
@@ -680,11 +680,11 @@ namespace TrajectoryAlgorithms
                 else
                 {
                     bool isReady = false;
-                    current = lineto + new Vector2(0, isUpIcCover[i]);
+                    current = lineto + new Vector2(0, ITO_UP_Width[i]);
                     ICs = IC_sort(ICs, ic_pro_dis, Direction.CounterClockwise,ref isIcCover);
                     for (int j = 0; j < ICs.Count; j++)
                     {
-                        if (ICs[j].Belong == Position.top && isIcFirst[i] && !isIcCover[j] && !isIcCover[j])
+                        if (ICs[j].Belong == Position.top && isTop_GlueThroughIC[i] && !isIcCover[j] && !isIcCover[j])
                         {
                             if (Math.Abs(current.Y - ICs[j].topLeftPoint.Y - ICs[j].length / 2) < ICs[j].length / 2)//若IC在当前涂布线上
                             {
