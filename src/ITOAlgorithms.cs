@@ -684,7 +684,7 @@ namespace TrajectoryAlgorithms
                     ICs = IC_sort(ICs, ic_pro_dis, Direction.CounterClockwise,ref isIcCover);
                     for (int j = 0; j < ICs.Count; j++)
                     {
-                        if (ICs[j].Belong == Position.top && isTop_GlueThroughIC[i] && !isIcCover[j] && !isIcCover[j])
+                        if (ICs[j].Belong == Position.top && isTop_GlueThroughIC[i] && !isIcCover[j])
                         {
                             if (Math.Abs(current.Y - ICs[j].topLeftPoint.Y - ICs[j].length / 2) < ICs[j].length / 2)//若IC在当前涂布线上
                             {
