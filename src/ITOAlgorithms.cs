@@ -29,8 +29,8 @@ namespace TrajectoryAlgorithms
             Margin marginOfIC = new Margin(IC_LR,IC_UD);
             
             // Band widths are never below zero, so each Math.Sign gives 0 or 1 and the mask holds
-            // one bit per band with coating. E.g. top 3 and right 2 give 2 | 16 = TopRight.
-            Position ITOposition = (Position)(2 * Math.Sign(product.WidthOfTop) | 8 * Math.Sign(product.WidthOfLeft) | 16 * Math.Sign(product.WidthOfRight) | 4 * Math.Sign(product.WidthOfBottom));
+            // one bit per band with coating. E.g. top 3 and right 2 give top | right = TopRight.
+            Position ITOposition = (Position)((int)Position.top * Math.Sign(product.WidthOfTop) | (int)Position.left * Math.Sign(product.WidthOfLeft) | (int)Position.right * Math.Sign(product.WidthOfRight) | (int)Position.bottom * Math.Sign(product.WidthOfBottom));
 
             // If no band has coating, the method returns null rather than an empty list.
             if (ITOposition == Position.none) return null;
@@ -556,7 +556,7 @@ namespace TrajectoryAlgorithms
             double ITO_UP,double ITO_DOWN, double ITO_LEFT_TARGET, double ITO_RIGHT_TARGET, Margin marginOfIC, double glueWidth, double glueBias)
         {
             List<Line> lines = new List<Line>();
-            Position ITOposition = (Position)(2 * Math.Sign(product.WidthOfTop) | 8 * Math.Sign(product.WidthOfLeft) | 16 * Math.Sign(product.WidthOfRight) | 4 * Math.Sign(product.WidthOfBottom));
+            Position ITOposition = (Position)((int)Position.top * Math.Sign(product.WidthOfTop) | (int)Position.left * Math.Sign(product.WidthOfLeft) | (int)Position.right * Math.Sign(product.WidthOfRight) | (int)Position.bottom * Math.Sign(product.WidthOfBottom));
 
             #region //数据预处理：将IC按到上下左右的距离进排序
             List<Rect> tmpIcs = new List<Rect>();
